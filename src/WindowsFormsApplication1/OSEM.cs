@@ -277,7 +277,7 @@ namespace WindowsFormsApplication1
                     if (jyo < 256 && jyo>=0 ) col = Color.FromArgb( jyo ,jyo  ,jyo );
                     System.Drawing.SolidBrush brush1;
                     brush1 = new System.Drawing.SolidBrush(col);
-                    g.FillRectangle(brush1, yoko, tate, yoko1, tate1);
+                    g.FillRectangle(brush1, yoko, tate, yoko1 - yoko, tate1 - tate);
 
 
                 }
