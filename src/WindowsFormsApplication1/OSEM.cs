@@ -278,10 +278,12 @@ namespace WindowsFormsApplication1
                     System.Drawing.SolidBrush brush1;
                     brush1 = new System.Drawing.SolidBrush(col);
                     g.FillRectangle(brush1, yoko, tate, yoko1 - yoko, tate1 - tate);
+                    brush1.Dispose();
 
 
                 }
             }
+            g.Dispose();
             return bmp;
         }
         //サイノグラムデータ取得
@@ -290,27 +292,34 @@ namespace WindowsFormsApplication1
             // Layout [bin + angle*256 + slice*256*128]: 87 slices of 128 angles by 256 bins,
             // 11,403,264 bytes.
             y= new float[87 * 128 * 256];
+            // Each sinogram is scaled to its own peak.
+            max = 0;
             int i, j;
             BinaryReader reader = new BinaryReader(new FileStream(path, System.IO.FileMode.Open));
-            // Skips a 24-byte header. ReadSingle throws EndOfStreamException if the file is
-            // shorter than 24 + 11,403,264 bytes.
-            reader.BaseStream.Position = 24;
-            for (j = 0; j < 87; j++)
+            try
             {
-                for (i = 0; i < 128; i++)
+                // Skips a 24-byte header. ReadSingle throws EndOfStreamException if the file is
+                // shorter than 24 + 11,403,264 bytes.
+                reader.BaseStream.Position = 24;
+                for (j = 0; j < 87; j++)
                 {
-                    // This k is a local and leaves the iteration counter field alone.
-                    for (int k = 0; k < 256; k++)
+                    for (i = 0; i < 128; i++)
                     {
-                        y[k + i * 256 + j * 256 * 128] = reader.ReadSingle();
-                        // Feeds the field max, which both sinogram views divide by.
-                        if (max < y[k + i * 256 + j * 256 * 128])
-                            max = y[k + i * 256 + j * 256 * 128];
+                        // This k is a local and leaves the iteration counter field alone.
+                        for (int k = 0; k < 256; k++)
+                        {
+                            y[k + i * 256 + j * 256 * 128] = reader.ReadSingle();
+                            // Feeds the field max, which both sinogram views divide by.
+                            if (max < y[k + i * 256 + j * 256 * 128])
+                                max = y[k + i * 256 + j * 256 * 128];
+                        }
                     }
                 }
             }
-
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
 
         }
         public Bitmap DispSinogram()
@@ -407,6 +416,9 @@ namespace WindowsFormsApplication1
             int d = 2;
             int sub = 0;
 
+            // M has 50 iteration slots; once they are used, further calls change nothing.
+            if (k == 50)
+                return;
             // Shows the image entering this iteration, before any update.
             Disp(ref result, text);
             text.Text = text.Text + "\n Iteration = " + k.ToString();

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -74,6 +75,40 @@ namespace WindowsFormsApplication1.Tests
             return (int)Math.Floor((d + 15) / w);
         }
 
+        // Runs one of Form1's event handlers, as its control does.
+        static void Press(Form form, string handler)
+        {
+            EventArgs args = handler.EndsWith("_Scroll") ? new ScrollEventArgs(ScrollEventType.SmallIncrement, 1) : EventArgs.Empty;
+            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, args });
+        }
+
+        // A Form1 whose 寄与率 has built the fixture's object.
+        Form1 FormAfterContribution()
+        {
+            Form1 form = new Form1();
+            typeof(Form1).GetField("o", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, f.o);
+            return form;
+        }
+
+        // While it runs, each file dialog that opens is cancelled and kept in Tag.
+        static Timer CancelDialogs()
+        {
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms)
+                    if (form.Modal)
+                    {
+                        timer.Tag = form;
+                        form.DialogResult = DialogResult.Cancel;
+                        break;
+                    }
+            };
+            timer.Start();
+            return timer;
+        }
+
         static int BrightestBin(Bitmap map, int a)
         {
             int best = 0;
@@ -87,16 +122,32 @@ namespace WindowsFormsApplication1.Tests
         public void StartOpensForm1()
         {
             Form shown = null;
+            Exception error = null;
             EventHandler close = null;
             close = (s, e) =>
             {
                 Application.Idle -= close;
                 shown = Application.OpenForms[0];
+                // Before 寄与率 the other controls do nothing.
+                shown.Controls["textBox1"].Text = "40";
+                try
+                {
+                    foreach (string handler in new[] { "hScrollBar1_Scroll", "hScrollBar2_Scroll", "button2_Click", "button3_Click", "button4_Click" })
+                        Press(shown, handler);
+                }
+                catch (Exception x)
+                {
+                    error = x;
+                }
                 shown.Close();
             };
             Application.Idle += close;
-            typeof(OSEM).Assembly.EntryPoint.Invoke(null, null);
+            Timer dialogs = CancelDialogs();
+            using (dialogs)
+                typeof(OSEM).Assembly.EntryPoint.Invoke(null, null);
             Assert.IsType<Form1>(shown);
+            Assert.Null(error);
+            Assert.Null(dialogs.Tag);
         }
 
         [Fact]
@@ -147,6 +198,11 @@ namespace WindowsFormsApplication1.Tests
                     Assert.Equal(0, bmp.GetPixel(a + 128, b + 63).R);
                     Assert.Equal(0, bmp.GetPixel(a + 127, b + 64).R);
                 }
+                // A cancelled dialog reads nothing.
+                Form1 form = FormAfterContribution();
+                using (CancelDialogs())
+                    Press(form, "button2_Click");
+                Assert.Null(((PictureBox)form.Controls["pictureBox1"]).Image);
             }
             finally
             {
@@ -194,6 +250,36 @@ namespace WindowsFormsApplication1.Tests
                 for (int y = 0; y < 128; y++)
                     if (Math.Sqrt((x - 89) * (x - 89) + (y - 46) * (y - 46)) > 12 && Math.Sqrt((x - 42) * (x - 42) + (y - 76) * (y - 76)) > 16)
                         Assert.True(result.GetPixel(a + y, b + 127 - x).R < 30);
+        }
+
+        [Fact]
+        public void SliceButtonTakesASliceOfAReadSinogramAndOSEMStopsAtFiftyIterations()
+        {
+            Form1 form = FormAfterContribution();
+            PictureBox box = (PictureBox)form.Controls["pictureBox1"];
+            f.o.Getsinogram(f.phantom);
+            // OSEM before a slice, and a slice before this form has read a sinogram, do nothing.
+            Press(form, "button4_Click");
+            form.Controls["textBox1"].Text = "40";
+            Press(form, "button3_Click");
+            Assert.Null(box.Image);
+            typeof(Form1).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, true);
+            foreach (string text in new[] { "", "forty", "87", "-1" })
+            {
+                form.Controls["textBox1"].Text = text;
+                Press(form, "button3_Click");
+                Assert.Null(box.Image);
+            }
+            form.Controls["textBox1"].Text = "40";
+            Press(form, "button3_Click");
+            // Fifty tiles fill M's slots and the bitmap; the 51st click changes nothing.
+            for (int i = 0; i < 51; i++)
+                Press(form, "button4_Click");
+            Bitmap result = (Bitmap)box.Image;
+            Assert.Contains("\n Iteration = 49\n", form.Controls["richTextBox1"].Text);
+            Assert.DoesNotContain("Iteration = 50", form.Controls["richTextBox1"].Text);
+            // The last tile, at y = 1180, still shows disc 2.
+            Assert.True(result.GetPixel(10 + 128 * 4 + 46, 10 + 130 * 9 + 127 - 89).R > 100);
         }
 
         [Fact]
