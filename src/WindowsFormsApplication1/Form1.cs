@@ -24,7 +24,7 @@ namespace WindowsFormsApplication1
             // object created here.
             o = new OSEM();
             loaded = false;
-            o.Calc_Cquamebex();
+            o.Calc_C();
             o.Czero_L(richTextBox1);
             o.Czero_M(richTextBox1);
             pictureBox1.Image = o.Monitor_C(50,30);

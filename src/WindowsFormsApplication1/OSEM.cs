@@ -127,7 +127,7 @@ namespace WindowsFormsApplication1
             }
         }
         //寄与率計算
-        public void Calc_Cquamebex()
+        public void Calc_C()
         {
             // Blob table: line[i] is the blob at radius i*Ba/100, so the 201 entries span radius 0
             // to 2*Ba, the blob support.

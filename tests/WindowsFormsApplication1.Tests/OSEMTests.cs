@@ -19,7 +19,7 @@ namespace WindowsFormsApplication1.Tests
         public OSEMFixture()
         {
             RichTextBox text = new RichTextBox();
-            o.Calc_Cquamebex();
+            o.Calc_C();
             o.Czero_L(text);
             o.Czero_M(text);
             log = text.Text;
