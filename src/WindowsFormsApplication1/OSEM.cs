@@ -142,10 +142,9 @@ namespace WindowsFormsApplication1
             double yg_1, yg_2, yg, y, theta, costheta, sintheta, distance;
             double delta_y;
             //blob関数のテーブル計算
-            for (int i = 0; i <= 200; i++)
+            for (int i = 0; i <= no_bin; i++)
             {
-                double parmm = Ba * i / 100f;
-                line[i] = blob(2, 10.4f, (float)parmm, (float)(2.0 * Ba));
+                line[i] = blob(2, 10.4f, Ba * i / 100f, 2 * Ba);
             }
             // dx matches the table step, so floor(delta_y/dx) indexes line directly; e.g. delta_y
             // = 0.1 gives u = 42.
@@ -199,8 +198,7 @@ namespace WindowsFormsApplication1
         private float blob(int m, float alpha, float r, float a)
         {
             float b = (float)(1.0 - System.Math.Pow((r / a), 2.0));
-            float kotae = (float)(System.Math.Pow(b, m / 2) * mbessel1((float)(alpha * System.Math.Sqrt(b)), m) / mbessel1(alpha, m));
-            return kotae;
+            return (float)(System.Math.Pow(b, m / 2) * mbessel1((float)(alpha * System.Math.Sqrt(b)), m) / mbessel1(alpha, m));
         }
         //第一種変形ベッセル関数
         private float mbessel1(float x, int n)
@@ -222,7 +220,7 @@ namespace WindowsFormsApplication1
             {
                 sum += term;
                 m++;
-                term = (float)(term * Math.Pow(x / 2.0, 2.0) / ((float)m * (float)(n + m)));
+                term = (float)(term * Math.Pow(x / 2.0, 2.0) / (m * (n + m)));
             }
             kotae *= sum;
             return kotae;
@@ -243,7 +241,7 @@ namespace WindowsFormsApplication1
             Graphics g = Graphics.FromImage(bmp);
             i = iinput;
             j = jinput;
-            max = min2 = (float)0;
+            max = min2 = 0;
             for (jj = 0; jj < NY; jj++)
             {
                 for (ll = 0; ll < NA; ll++)
@@ -390,7 +388,7 @@ namespace WindowsFormsApplication1
             {
                 for (int j = 0; j < NA; j++)
                 {
-                    Yi[i + j * 128] = y[2 * i + j * 2 * 256 + slicenumber * 256 * 128] + y[2 * i + 1 + j * 2 * 256 + slicenumber * 256 * 128];
+                    Yi[i + j * NR] = y[2 * i + j * 2 * 256 + slicenumber * 256 * 128] + y[2 * i + 1 + j * 2 * 256 + slicenumber * 256 * 128];
                 }
             }
         }
