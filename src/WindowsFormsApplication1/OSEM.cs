@@ -475,9 +475,7 @@ namespace WindowsFormsApplication1
                         {
                             for (int ii = CZM[yg + ll * NA + jj * NA * NX]; ii <= CZM[yg + ll * NA + jj * NA * NX + NX * NA * NY]; ii++)
                             {
-                                {
-                                    FP[ll + yg * NR] += C[ii + jj * NX + ll * NX * NY + yg * NX * NY * NR] * M[ii + jj * NX + k * NX * NY + s1 * NX * NY * 50];
-                                }
+                                FP[ll + yg * NR] += C[ii + jj * NX + ll * NX * NY + yg * NX * NY * NR] * M[ii + jj * NX + k * NX * NY + s1 * NX * NY * 50];
                             }
                         }
                     }
